@@ -9,8 +9,9 @@ using KNmSapunBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
-    public class AppServer : IKNmSapunWCF
+    // Mono's host sends a FaultException's own text to the client only with exception details on.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
+    public class KNmSapunWCFService : IKNmSapunWCF
     {
         static readonly Dictionary<string, object> providers = new Dictionary<string, object>();
         string user;
@@ -21,7 +22,7 @@ namespace AppServer
         /// </summary>
         public static ServiceHost Open(int port)
         {
-            ServiceHost host = new ServiceHost(typeof(AppServer));
+            ServiceHost host = new ServiceHost(typeof(KNmSapunWCFService));
             host.AddServiceEndpoint(typeof(IKNmSapunWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/IKNmSapunWCF");
             host.Open();
             return host;
