@@ -62,13 +62,17 @@ namespace KNmSapunBD
 
         /// <summary>
         /// The values are stored before the channel is built so that a later reconnect can rebuild
-        /// it the same way. The old channel is replaced without being closed.
+        /// it the same way. The old channel is aborted once the new one is built.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
             ServiceWrapper<IKNmSapunWCF> client = new ServiceWrapper<IKNmSapunWCF>(valueA, valueB);
+            if (this.com != null)
+            {
+                ((IClientChannel)this.com).Abort();
+            }
             this.com = client.Channel;
         }
         #endregion
@@ -77,8 +81,9 @@ namespace KNmSapunBD
         #region "IAppServer Members"
         /// <summary>
         /// A null result becomes DBNull.Value so the COM caller gets a database null instead of an
-        /// empty variant. On a communication failure or a timeout the call is retried once after
-        /// logging in again. An exception from that retry is not caught here.
+        /// empty variant. On a communication failure the call is retried once after logging in
+        /// again. An exception from that retry is not caught here. A timeout is not retried, because
+        /// the server may already have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -111,18 +116,9 @@ namespace KNmSapunBD
                     return result;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return result;
-                }
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -341,8 +337,8 @@ namespace KNmSapunBD
         #region "Métodos Interface"
         /// <summary>
         /// The input is stored before the call so that InicializaServer can repeat this login
-        /// later. A communication failure or a timeout returns 0 with the exception text in
-        /// p_txtError, and p_data_out is set to the integer 0 rather than an array.
+        /// later. A communication failure or a timeout returns 1, a failed login, with the exception
+        /// text in p_txtError, and p_data_out is set to the integer 0 rather than an array.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -365,13 +361,13 @@ namespace KNmSapunBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -553,8 +549,8 @@ namespace KNmSapunBD
         }
 
         /// <summary>
-        /// The request is retried once after a new login if the connection fails or times out. The
-        /// retry runs the SQL a second time if the first attempt reached the server before failing.
+        /// The request is retried once after a new login if the connection fails. A timeout is not
+        /// retried, because the server may already have run the SQL.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -579,14 +575,9 @@ namespace KNmSapunBD
                 pDataOUT = _pDataout;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] _pDataIN = (object[])pDataIN;
-                object[] _pDataout;
-                int result = com.EjecutarSQL(_pDataIN, out _pDataout, out pStError);
-                pDataOUT = _pDataout;
-                return result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -230,11 +230,6 @@ namespace KNmSapunBD.Tests
         {
             Apply("Empleados");
             Restart();
-            object dataOut;
-            string error;
-            Assert.Equal(0, session.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            Assert.Equal(new object[] { null, "SELECT 1" }, (object[])dataOut);
-            Restart();
             int recsOut;
             object parameters = DBNull.Value;
             object ownerData = null;
@@ -253,14 +248,20 @@ namespace KNmSapunBD.Tests
             Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => session.BuscarFechaServidor()).Message);
             Connect();
             Restart();
+            Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => Apply("Empleados")).Message);
+            Connect();
+            Restart();
+            object dataOut;
+            string error;
+            Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => session.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+            Connect();
+            Restart();
             object parameters = null;
             object ownerData = null;
             Assert.Throws<COMException>(() => appServer.AS_Execute("Empleados", "DELETE", ref parameters, ref ownerData));
             Connect();
             Restart();
-            object dataOut;
-            string error;
-            Assert.Equal(0, session.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+            Assert.Equal(1, session.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
             Assert.Equal(0, dataOut);
             Assert.False(string.IsNullOrEmpty(error));
         }
@@ -287,7 +288,10 @@ namespace KNmSapunBD.Tests
             string error;
             session.ProgramLogin(new object[] { "" }, out dataOut, out error);
             Restart();
-            Assert.Equal("Login failed: no user given", Assert.Throws<COMException>(() => session.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+            int recsOut;
+            object parameters = null;
+            object ownerData = null;
+            Assert.Equal("Login failed: no user given", Assert.Throws<COMException>(() => appServer.AS_GetRecords("Empleados", -1, out recsOut, 0, "", ref parameters, ref ownerData)).Message);
         }
     }
 }
