@@ -16,7 +16,7 @@ namespace KNmSapunBD
         /// <summary>
         /// Must be called first, because every other member uses the channel it creates.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime  BuscarFechaServidor();

@@ -31,8 +31,8 @@ namespace KNmSapunBD
         object g_data_in;
         object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// Text sent to the caller when a call times out or the connection fails and no retry is
         /// made.
@@ -50,7 +50,7 @@ namespace KNmSapunBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A return value of 1 is treated as a failed login and raised with the service's error
             // text. Any other value lets the retried call go ahead.
             int ret = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
@@ -64,11 +64,11 @@ namespace KNmSapunBD
         /// The values are stored before the channel is built so that a later reconnect can rebuild
         /// it the same way. The old channel is aborted once the new one is built.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
-            ServiceWrapper<IKNmSapunWCF> client = new ServiceWrapper<IKNmSapunWCF>(valueA, valueB);
+            this.g_host = host;
+            this.g_port = port;
+            ServiceWrapper<IKNmSapunWCF> client = new ServiceWrapper<IKNmSapunWCF>(host, port);
             if (this.com != null)
             {
                 ((IClientChannel)this.com).Abort();

@@ -4,15 +4,15 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Opens the session channel of contract T to the application server at
-    /// net.tcp://valueA:valueB/T, where valueA is the host and valueB the port.
+    /// net.tcp://host:port/T.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            EndpointAddress address = new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name);
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address);
             Channel = factory.CreateChannel();
         }
