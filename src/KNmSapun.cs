@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KNmSapunBD.ServiceReference;
 using KactusDiscovery;
-using System.ServiceModel.Channels;
 
 namespace KNmSapunBD
 {
@@ -144,10 +143,9 @@ namespace KNmSapunBD
             }
 
             object[] Params1;
-            // DBNull has already been replaced above, so only the array check decides this branch.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
-                Params1  = (object[])Params;
+                Params1 = (object[])Params;
             }
             else
             {
@@ -345,13 +343,12 @@ namespace KNmSapunBD
             try
             {
                 g_data_in = p_data_in;
+                object[] p_data_out1;
                 // The input must be an object[]. Any other type fails here and reaches the caller
                 // as a COMException.
-                object[] P_data_in = (object[])p_data_in;
-                object[] p_data_out1;
-                int RDO = com.ProgramLogin(P_data_in, out p_data_out1, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out p_data_out1, out p_txtError);
                 p_data_out = p_data_out1;
-                return RDO;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -474,9 +471,8 @@ namespace KNmSapunBD
         {
             try
             {
-                object[] _ArrPrograma = (object[])pArrPrograma;
                 object[] _pDataout;
-                com.BuscarPathProgramaArreglo(_ArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataout);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataout);
                 pDataOUT = _pDataout;
             }
             catch (FaultException ex)
@@ -501,9 +497,7 @@ namespace KNmSapunBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                int result = com.GenerarRMT(_pDataIN);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -527,8 +521,7 @@ namespace KNmSapunBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -556,9 +549,8 @@ namespace KNmSapunBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataout;
-                int result = com.EjecutarSQL(_pDataIN, out _pDataout, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out _pDataout, out pStError);
                 pDataOUT = _pDataout;
                 return result;
             }
@@ -569,9 +561,8 @@ namespace KNmSapunBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataout;
-                int result = com.EjecutarSQL(_pDataIN, out _pDataout, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out _pDataout, out pStError);
                 pDataOUT = _pDataout;
                 return result;
             }
