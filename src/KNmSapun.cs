@@ -37,7 +37,7 @@ namespace KNmSapunBD
         /// made.
         /// </summary>
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        #region Device Methods
+        #region Connection
         public KNmSapun()
         {
 
